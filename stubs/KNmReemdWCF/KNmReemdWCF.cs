@@ -118,13 +118,13 @@ namespace KNmReemdWCF {
 		}
 
 		public int EjecutarSQL(object[] pDataIN, out object[] pDataOUT, out string pStError) {
-			Sesion();
+			string sesion = Sesion();
 			if (pDataIN.Length == 0 || string.IsNullOrEmpty(pDataIN[0] as string)) {
 				pDataOUT = new object[0];
 				pStError = "Sentencia SQL vacia";
 				return 1;
 			}
-			pDataOUT = new object[] { Sesion(), pDataIN[0] };
+			pDataOUT = new object[] { sesion, pDataIN[0] };
 			pStError = "";
 			return 0;
 		}
