@@ -220,12 +220,12 @@ namespace KactusBridge {
 				// CommunicationException cuando el WCF decide terminar la session por TIEMPO de inactividad
 				p_data_out = 0;
 				p_txtError = exception.Message;
-				return 0;
+				return 1;
 			} catch (TimeoutException exception) {
 				// TimeoutException cuando el WCF decide terminar la session por TIEMPO de inactividad
 				p_data_out = 0;
 				p_txtError = exception.Message;
-				return 0;
+				return 1;
 			} catch (Exception exception) {
 				// General Exception
 				throw new COMException(exception.Message);

@@ -56,6 +56,9 @@ namespace KactusBridge.Tests {
 			Assert.Equal("Usuario o clave vacios", error);
 			Assert.Equal(0, Ingresar("clave", out datos, out error));
 			Assert.Equal(new object[] { "ana" }, (object[])datos);
+			Reiniciar();
+			Assert.Equal(1, Ingresar("clave", out datos, out error));
+			Assert.NotEmpty(error);
 		}
 
 		[Fact]
