@@ -6,7 +6,7 @@ namespace KactusDiscovery {
 		private T channel;
 
 		public ServiceWrapper(string valueA, string valueB) {
-			ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None),
+			ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.Transport),
 				new EndpointAddress("net.tcp://" + valueA + ":" + valueB + "/KNmReemdWCF"));
 			channel = factory.CreateChannel();
 		}

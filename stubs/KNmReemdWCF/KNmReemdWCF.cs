@@ -14,7 +14,7 @@ namespace KNmReemdWCF {
 
 		public static ServiceHost Abrir(int puerto) {
 			ServiceHost host = new ServiceHost(typeof(Servicio));
-			host.AddServiceEndpoint(typeof(IProxyService), new NetTcpBinding(SecurityMode.None), "net.tcp://localhost:" + puerto + "/KNmReemdWCF");
+			host.AddServiceEndpoint(typeof(IProxyService), new NetTcpBinding(SecurityMode.Transport), "net.tcp://localhost:" + puerto + "/KNmReemdWCF");
 			host.Open();
 			return host;
 		}
