@@ -14,22 +14,22 @@ namespace KactusBridge {
 		private object g_data_in;
 		private object g_data_out;
 		private string g_Txterror;
-		private string g_valueA;
-		private string g_valueB;
+		private string g_servidor;
+		private string g_puerto;
 		public ServerProxy() {
 		}
 
 		private void InicializaServer() {
-			Set_Appserver(g_valueA, g_valueB);
+			Set_Appserver(g_servidor, g_puerto);
 			if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1) {
 				throw new COMException(g_Txterror);
 			}
 		}
 
-		public void Set_Appserver(string valueA, string valueB) {
-			g_valueA = valueA;
-			g_valueB = valueB;
-			com = new ServiceWrapper<KactusBridge.ServiceReference.IProxyService>(valueA, valueB).Channel;
+		public void Set_Appserver(string servidor, string puerto) {
+			g_servidor = servidor;
+			g_puerto = puerto;
+			com = new ServiceWrapper<ServiceReference.IProxyService>(servidor, puerto).Channel;
 		}
 
 		public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData) {
@@ -388,7 +388,7 @@ namespace KactusBridge {
 	[Guid("242B4DA6-DF5B-487B-9AB3-DAF2A2B94998")]
 	public interface IServerProxy {
 		// Métodos propietario de la clase.
-		void Set_Appserver(string valueA, string valueB);
+		void Set_Appserver(string servidor, string puerto);
 		int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
 		int Generic(object pDataIN, out object pDataOUT);
 		DateTime BuscarFechaServidor();

@@ -1,13 +1,13 @@
 using System.ServiceModel;
 
 namespace KactusDiscovery {
-	/// Crea el canal WCF hacia el servidor de aplicaciones Kactus (valueA: servidor, valueB: puerto).
+	/// Crea el canal WCF hacia el servidor de aplicaciones Kactus.
 	public class ServiceWrapper<T> {
 		private T channel;
 
-		public ServiceWrapper(string valueA, string valueB) {
+		public ServiceWrapper(string servidor, string puerto) {
 			ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.Transport),
-				new EndpointAddress("net.tcp://" + valueA + ":" + valueB + "/KNmReemdWCF"));
+				new EndpointAddress("net.tcp://" + servidor + ":" + puerto + "/KNmReemdWCF"));
 			channel = factory.CreateChannel();
 		}
 
