@@ -9,7 +9,7 @@ namespace KactusBridge {
 	[Guid("798D857B-710E-4CE3-81B5-655839FFD620")]
 	[ProgId("KNmReemdBD.KNmReemd")]
 	public class ServerProxy : IServerProxy, Midas.IAppServer, IDisposable {
-		private ServiceReference.IProxyService com;
+		private ServiceReference.IProxyService canal;
 		private string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
 		private object g_data_in;
 		private object g_data_out;
@@ -29,14 +29,14 @@ namespace KactusBridge {
 		public void Set_Appserver(string servidor, string puerto) {
 			g_servidor = servidor;
 			g_puerto = puerto;
-			com = new ServiceWrapper<ServiceReference.IProxyService>(servidor, puerto).Channel;
+			canal = new ServiceWrapper<ServiceReference.IProxyService>(servidor, puerto).Channel;
 		}
 
 		public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData) {
 			object LoRetorno;
 
 			try {
-				LoRetorno = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+				LoRetorno = canal.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
 
 				if (LoRetorno == null) {
 					return DBNull.Value;
@@ -50,7 +50,7 @@ namespace KactusBridge {
 				// al servicio de inicio de session con los parametros originales, con la esperanza que el
 				// WCF este arriba y funcionando clean, luego se hace la llamada nuevamente.
 				InicializaServer();
-				LoRetorno = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+				LoRetorno = canal.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
 
 				if (LoRetorno == null) {
 					return DBNull.Value;
@@ -59,7 +59,7 @@ namespace KactusBridge {
 				}
 			} catch (TimeoutException) {
 				InicializaServer();
-				LoRetorno = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+				LoRetorno = canal.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
 
 				if (LoRetorno == null) {
 					return DBNull.Value;
@@ -89,7 +89,7 @@ namespace KactusBridge {
 				lParams[0] = Params;
 			}
 			try {
-				LoRetorno = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref lParams, ref OwnerData);
+				LoRetorno = canal.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref lParams, ref OwnerData);
 				Params = "";
 				return LoRetorno;
 			} catch (FaultException exception) {
@@ -99,12 +99,12 @@ namespace KactusBridge {
 				// al servicio de inicio de session con los parametros originales, con la esperanza que el
 				// WCF este arriba y funcionando clean, luego se hace la llamada nuevamente.
 				InicializaServer();
-				LoRetorno = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref lParams, ref OwnerData);
+				LoRetorno = canal.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref lParams, ref OwnerData);
 				Params = "";
 				return LoRetorno;
 			} catch (TimeoutException) {
 				InicializaServer();
-				LoRetorno = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref lParams, ref OwnerData);
+				LoRetorno = canal.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref lParams, ref OwnerData);
 				Params = "";
 				return LoRetorno;
 			} catch (Exception exception) {
@@ -122,7 +122,7 @@ namespace KactusBridge {
 				lData[0] = "";
 			}
 			try {
-				return com.AS_DataRequest(ProviderName, lData);
+				return canal.AS_DataRequest(ProviderName, lData);
 			} catch (FaultException exception) {
 				throw new COMException(exception.Message);
 			} catch (CommunicationException) {
@@ -130,7 +130,7 @@ namespace KactusBridge {
 				// al servicio de inicio de session con los parametros originales, con la esperanza que el
 				// WCF este arriba y funcionando clean, luego se hace la llamada nuevamente.
 				InicializaServer();
-				return com.AS_DataRequest(ProviderName, lData);
+				return canal.AS_DataRequest(ProviderName, lData);
 			} catch (TimeoutException exception) {
 				throw new COMException(exception.GetType().FullName + Message);
 			} catch (Exception exception) {
@@ -140,7 +140,7 @@ namespace KactusBridge {
 
 		public object AS_GetProviderNames() {
 			try {
-				return com.AS_GetProviderNames();
+				return canal.AS_GetProviderNames();
 			} catch (FaultException exception) {
 				throw new COMException(exception.Message);
 			} catch (CommunicationException) {
@@ -148,7 +148,7 @@ namespace KactusBridge {
 				// al servicio de inicio de session con los parametros originales, con la esperanza que el
 				// WCF este arriba y funcionando clean, luego se hace la llamada nuevamente.
 				InicializaServer();
-				return com.AS_GetProviderNames();
+				return canal.AS_GetProviderNames();
 			} catch (TimeoutException exception) {
 				throw new COMException(exception.GetType().FullName + Message);
 			} catch (Exception exception) {
@@ -158,7 +158,7 @@ namespace KactusBridge {
 
 		public object AS_GetParams(string ProviderName, ref object OwnerData) {
 			try {
-				return com.AS_GetParams(ProviderName, ref OwnerData);
+				return canal.AS_GetParams(ProviderName, ref OwnerData);
 			} catch (FaultException exception) {
 				throw new COMException(exception.Message);
 			} catch (CommunicationException) {
@@ -166,7 +166,7 @@ namespace KactusBridge {
 				// al servicio de inicio de session con los parametros originales, con la esperanza que el
 				// WCF este arriba y funcionando clean, luego se hace la llamada nuevamente.
 				InicializaServer();
-				return com.AS_GetParams(ProviderName, ref OwnerData);
+				return canal.AS_GetParams(ProviderName, ref OwnerData);
 			} catch (TimeoutException exception) {
 				throw new COMException(exception.GetType().FullName + Message);
 			} catch (Exception exception) {
@@ -175,7 +175,7 @@ namespace KactusBridge {
 		}
 		public object AS_RowRequest(string ProviderName, object Row, int RequestType, ref object OwnerData) {
 			try {
-				return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
+				return canal.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
 			} catch (FaultException exception) {
 				throw new COMException(exception.Message);
 			} catch (CommunicationException) {
@@ -183,7 +183,7 @@ namespace KactusBridge {
 				// al servicio de inicio de session con los parametros originales, con la esperanza que el
 				// WCF este arriba y funcionando clean, luego se hace la llamada nuevamente.
 				InicializaServer();
-				return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
+				return canal.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
 			} catch (TimeoutException exception) {
 				throw new COMException(exception.GetType().FullName + Message);
 			} catch (Exception exception) {
@@ -193,7 +193,7 @@ namespace KactusBridge {
 
 		public void AS_Execute(string ProviderName, string CommandText, ref object Params, ref object OwnerData) {
 			try {
-				com.AS_Execute(ProviderName, CommandText, ref Params, ref OwnerData);
+				canal.AS_Execute(ProviderName, CommandText, ref Params, ref OwnerData);
 			} catch (FaultException exception) {
 				throw new COMException(exception.Message);
 			} catch (CommunicationException exception) {
@@ -210,7 +210,7 @@ namespace KactusBridge {
 				g_data_in = p_data_in;
 				object[] pDataIN = (object[])p_data_in;
 				object[] pDataOUT;
-				int liResult = com.ProgramLogin(pDataIN, out pDataOUT, out p_txtError);
+				int liResult = canal.ProgramLogin(pDataIN, out pDataOUT, out p_txtError);
 				p_data_out = pDataOUT;
 				return liResult;
 			} catch (FaultException exception) {
@@ -243,7 +243,7 @@ namespace KactusBridge {
 			}
 			try {
 				object[] lDataOUT;
-				int liResult = com.Generic(lDataIN, out lDataOUT);
+				int liResult = canal.Generic(lDataIN, out lDataOUT);
 				pDataOUT = lDataOUT;
 				return liResult;
 			} catch (FaultException exception) {
@@ -262,7 +262,7 @@ namespace KactusBridge {
 
 		public DateTime BuscarFechaServidor() {
 			try {
-				return com.BuscarFechaServidor();
+				return canal.BuscarFechaServidor();
 			} catch (FaultException exception) {
 				throw new COMException(exception.Message);
 			} catch (CommunicationException exception) {
@@ -276,7 +276,7 @@ namespace KactusBridge {
 
 		public void ActualizarSalidas(string pStCodProg) {
 			try {
-				com.ActualizarSalidas(pStCodProg);
+				canal.ActualizarSalidas(pStCodProg);
 			} catch (FaultException exception) {
 				throw new COMException(exception.Message);
 			} catch (CommunicationException exception) {
@@ -292,7 +292,7 @@ namespace KactusBridge {
 			try {
 				object[] lArrPrograma = (Object[])pArrPrograma;
 				object[] lDataOUT;
-				com.BuscarPathProgramaArreglo(lArrPrograma, pStParams, pStTipUsua, pStCodUsua, out lDataOUT);
+				canal.BuscarPathProgramaArreglo(lArrPrograma, pStParams, pStTipUsua, pStCodUsua, out lDataOUT);
 				pDataOUT = lDataOUT;
 
 			} catch (FaultException exception) {
@@ -309,7 +309,7 @@ namespace KactusBridge {
 		public int GenerarRMT(object pDataIN) {
 			try {
 				object[] lDataIN = (Object[])pDataIN;
-				int liResult = com.GenerarRMT(lDataIN);
+				int liResult = canal.GenerarRMT(lDataIN);
 				return liResult;
 			} catch (FaultException exception) {
 				throw new COMException(exception.Message);
@@ -325,7 +325,7 @@ namespace KactusBridge {
 		public void AsignaEmpresa(object pDataIN) {
 			try {
 				object[] lDataIN = (Object[])pDataIN;
-				com.AsignaEmpresa(lDataIN);
+				canal.AsignaEmpresa(lDataIN);
 			} catch (FaultException exception) {
 				throw new COMException(exception.Message);
 			} catch (CommunicationException exception) {
@@ -342,7 +342,7 @@ namespace KactusBridge {
 			int liResult;
 			try {
 				lDataIN = (Object[])pDataIN;
-				liResult = com.EjecutarSQL(lDataIN, out lDataOUT, out pStError);
+				liResult = canal.EjecutarSQL(lDataIN, out lDataOUT, out pStError);
 				pDataOUT = lDataOUT;
 				return liResult;
 			} catch (FaultException exception) {
@@ -353,13 +353,13 @@ namespace KactusBridge {
 				// WCF este arriba y funcionando clean, luego se hace la llamada nuevamente.
 				InicializaServer();
 				lDataIN = (Object[])pDataIN;
-				liResult = com.EjecutarSQL(lDataIN, out lDataOUT, out pStError);
+				liResult = canal.EjecutarSQL(lDataIN, out lDataOUT, out pStError);
 				pDataOUT = lDataOUT;
 				return liResult;
 			} catch (TimeoutException) {
 				InicializaServer();
 				lDataIN = (Object[])pDataIN;
-				liResult = com.EjecutarSQL(lDataIN, out lDataOUT, out pStError);
+				liResult = canal.EjecutarSQL(lDataIN, out lDataOUT, out pStError);
 				pDataOUT = lDataOUT;
 				return liResult;
 			} catch (Exception exception) {
@@ -372,11 +372,11 @@ namespace KactusBridge {
 
 		#region IDisposable Members
 		public void Dispose() {
-			if (com != null) {
-				if (((IClientChannel)com).State == CommunicationState.Faulted) {
-					((IClientChannel)com).Abort();
+			if (canal != null) {
+				if (((IClientChannel)canal).State == CommunicationState.Faulted) {
+					((IClientChannel)canal).Abort();
 				} else {
-					((IClientChannel)com).Close();
+					((IClientChannel)canal).Close();
 				}
 			}
 		}
