@@ -82,7 +82,7 @@ namespace KactusBridge {
 				Params = "";
 			}
 
-			if (Params is Object[] && !(Params is System.DBNull)) {
+			if (Params is Object[]) {
 				lParams = (Object[])Params;
 			} else {
 				lParams = new object[1];
@@ -309,8 +309,7 @@ namespace KactusBridge {
 		public int GenerarRMT(object pDataIN) {
 			try {
 				object[] lDataIN = (Object[])pDataIN;
-				int liResult = canal.GenerarRMT(lDataIN);
-				return liResult;
+				return canal.GenerarRMT(lDataIN);
 			} catch (FaultException exception) {
 				throw new COMException(exception.Message);
 			} catch (CommunicationException exception) {
